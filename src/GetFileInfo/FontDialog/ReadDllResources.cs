@@ -31,6 +31,8 @@ namespace SybeVo.GetFileInfo.FontDialog
 		#region Constant
 		const int stringBufferLength = 2048;
 		const int menuStringBufferLength = 256;
+		const uint MIIM_TYPE = 0x00000010;
+		const uint MFT_STRING = 0x00000000;
 		#endregion
 
 		#region LoadString()
@@ -288,6 +290,32 @@ namespace SybeVo.GetFileInfo.FontDialog
 			finally
 			{
 				ReadDLLResources._FreeLibrary(ptrLibrary);
+			}
+		}
+
+		/// <summary>
+		/// Returns the text of menu item param.ID in menu param.Name, or an empty string.
+		/// </summary>
+		private static string GetMenuString(IntPtr ptrLibrary, LoadMenuStringsParameter param)
+		{
+			MENUITEMINFO mii = new MENUITEMINFO();
+			mii.cbSize = (uint)Marshal.SizeOf(typeof(MENUITEMINFO));
+			mii.fMask = MIIM_TYPE;
+			mii.fType = MFT_STRING;
+			mii.dwTypeData = new StringPtr(new string('\0', menuStringBufferLength));
+			mii.cch = menuStringBufferLength;
+			try
+			{
+				IntPtr ptrMenu = ReadDLLResources._LoadMenuW(ptrLibrary, param.Name);
+				if (!ReadDLLResources._GetMenuItemInfoW(ptrMenu, param.ID, false, ref mii))
+				{
+					return string.Empty;
+				}
+				return mii.dwTypeData.ToString();
+			}
+			finally
+			{
+				mii.Dispose();
 			}
 		}
 

@@ -24,6 +24,15 @@ namespace SybeVo.Windows.Forms
 		/// </summary>
 		protected int ToolBarHeight;
 
+		public DialogBase()
+		{
+			// レイアウトの数値は 96 DPI で書かれている
+			LogicalPixel = new Size( GetLogicalPixelX(), GetLogicalPixelY() );
+			DisplayExpand = LogicalPixel.Width / 96;
+			// メニューバーは 96 DPI で 26 ピクセル
+			ToolBarHeight = 26 * DisplayExpand;
+		}
+
 		[DllImport("coredll.dll")]
 		private static extern int GetDeviceCaps(IntPtr hdc, int nIndex);
 		/// <summary>

@@ -520,6 +520,7 @@ namespace SybeVo.Windows.Forms
 
 		private void SetFontList()
 		{
+			FontList.Items.Clear();
 			FontNameIDs.Clear();
 
 			//ユーザー言語はフォント名
