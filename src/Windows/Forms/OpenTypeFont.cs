@@ -3,7 +3,6 @@
  * the name strings of its 'name' table. Font files store numbers big-endian, so every field passes
  * through SwapShort or SwapInt.
  */
-using System;
 using System.Collections;
 using System.Globalization;
 using System.IO;
@@ -22,10 +21,7 @@ namespace SybeVo.Windows.Forms
 		/// </summary>
 		private const ushort DefaultLanguageID = 0x0409;
 
-		public TTFOffsetTable OffsetTable = new TTFOffsetTable();
-		public TableDirectoryTable TableDirectories = new TableDirectoryTable();
-		public NamingTable NamingTable = new NamingTable();
-		public NameRecordArray NameRecords = new NameRecordArray();
+		private TableDirectoryTable TableDirectories = new TableDirectoryTable();
 		public NameID DefaultNameID = new NameID();
 		public NameID CurrentCultureNameID = new NameID();
 		public string FontPath = string.Empty;
@@ -40,19 +36,19 @@ namespace SybeVo.Windows.Forms
 		public void Read( FileStream fs, long offset )
 		{
 			BinaryReader br = new BinaryReader( fs );
+			TTFOffsetTable table = new TTFOffsetTable();
 
 			this.FontPath = fs.Name;
 			fs.Seek( offset, SeekOrigin.Begin );
-			this.OffsetTable.Position = fs.Position;
-			this.OffsetTable.MajorVersion = SwapShort( br.ReadBytes( 2 ));
-			this.OffsetTable.MinorVersion = SwapShort( br.ReadBytes( 2 ));
-			this.OffsetTable.NumOfTables = SwapShort( br.ReadBytes( 2 ));
-			this.OffsetTable.SearchRange = SwapShort( br.ReadBytes( 2 ));
-			this.OffsetTable.EntrySelector = SwapShort( br.ReadBytes( 2 ));
-			this.OffsetTable.RangeShift = SwapShort( br.ReadBytes( 2 ));
+			table.Position = fs.Position;
+			table.MajorVersion = SwapShort( br.ReadBytes( 2 ));
+			table.MinorVersion = SwapShort( br.ReadBytes( 2 ));
+			table.NumOfTables = SwapShort( br.ReadBytes( 2 ));
+			table.SearchRange = SwapShort( br.ReadBytes( 2 ));
+			table.EntrySelector = SwapShort( br.ReadBytes( 2 ));
+			table.RangeShift = SwapShort( br.ReadBytes( 2 ));
 
-			this.TableDirectories.Clear();
-			for(int i=0; i<this.OffsetTable.NumOfTables; i++)
+			for(int i=0; i<table.NumOfTables; i++)
 			{
 				TableDirectory dir = new TableDirectory();
 				dir.Position = fs.Position;
@@ -72,15 +68,16 @@ namespace SybeVo.Windows.Forms
 		{
 			BinaryReader br = new BinaryReader( fs );
 			TableDirectory dir = this.TableDirectories["name"];
+			NamingTable table = new NamingTable();
+			NameRecordArray records = new NameRecordArray();
 
 			fs.Seek( dir.Offset, SeekOrigin.Begin );
-			this.NamingTable.Position = fs.Position;
-			this.NamingTable.FormatSelector = SwapShort( br.ReadBytes( 2 ));
-			this.NamingTable.NumberOfNameRecords = SwapShort( br.ReadBytes( 2 ));
-			this.NamingTable.StorageOffset = SwapShort( br.ReadBytes( 2 ));
+			table.Position = fs.Position;
+			table.FormatSelector = SwapShort( br.ReadBytes( 2 ));
+			table.NumberOfNameRecords = SwapShort( br.ReadBytes( 2 ));
+			table.StorageOffset = SwapShort( br.ReadBytes( 2 ));
 
-			this.NameRecords.Clear();
-			for(int i=0; i<this.NamingTable.NumberOfNameRecords; i++)
+			for(int i=0; i<table.NumberOfNameRecords; i++)
 			{
 				NameRecord rec = new NameRecord();
 				rec.Position = fs.Position;
@@ -90,19 +87,19 @@ namespace SybeVo.Windows.Forms
 				rec.NameID = SwapShort( br.ReadBytes( 2 ));
 				rec.StringLength = SwapShort( br.ReadBytes( 2 ));
 				rec.StringOffset = SwapShort( br.ReadBytes( 2 ));
-				this.NameRecords.Add( rec );
+				records.Add( rec );
 			}
 
 			int lcid = CultureInfo.CurrentCulture.LCID;
-			for(int i=0; i<this.NameRecords.Count; i++)
+			for(int i=0; i<records.Count; i++)
 			{
-				NameRecord rec = this.NameRecords[i];
+				NameRecord rec = records[i];
 				//Windows プラットフォームの文字列は UTF-16 ビッグエンディアン
 				if(rec.PlatformID != WindowsPlatformID)
 				{
 					continue;
 				}
-				fs.Seek( dir.Offset + this.NamingTable.StorageOffset + rec.StringOffset, SeekOrigin.Begin );
+				fs.Seek( dir.Offset + table.StorageOffset + rec.StringOffset, SeekOrigin.Begin );
 				rec.Value = Encoding.BigEndianUnicode.GetString( br.ReadBytes( rec.StringLength ));
 				if(rec.LanguageID == DefaultLanguageID)
 				{
