@@ -36,18 +36,25 @@ public class FontDialogTests : IDisposable
 	static DialogResult Show( FontDialog dialog, Action<FontDialog> act )
 	{
 		ExceptionDispatchInfo error = null;
-		dialog.Shown += delegate
+		EventHandler shown = null;
+		shown = delegate
 		{
-			try
+			// Run after Shown returns, so that the same dialog raises Shown again when shown again.
+			dialog.Shown -= shown;
+			dialog.BeginInvoke( (MethodInvoker)delegate
 			{
-				act( dialog );
-			}
-			catch( Exception e )
-			{
-				error = ExceptionDispatchInfo.Capture( e );
-				dialog.DialogResult = DialogResult.Cancel;
-			}
+				try
+				{
+					act( dialog );
+				}
+				catch( Exception e )
+				{
+					error = ExceptionDispatchInfo.Capture( e );
+					dialog.DialogResult = DialogResult.Cancel;
+				}
+			});
 		};
+		dialog.Shown += shown;
 		DialogResult result = dialog.ShowDialog();
 		if( error != null )
 		{
@@ -64,7 +71,7 @@ public class FontDialogTests : IDisposable
 	[Fact]
 	public void ReadFontListsEveryFaceByNameAndSelectReturnsTheChosenFace()
 	{
-		FontFiles.Ttf( Path.Combine( folder, "zeta.ttf" ), "Zeta", "Zeta Sans" );
+		FontFiles.Ttf( Path.Combine( folder, "zeta.otf" ), "Zeta", "Zeta Sans" );
 		FontFiles.Ttc( Path.Combine( folder, "pair.ttc" ), "Beta", "Beta Mono", "Alpha", "Alpha Serif" );
 		FontDialog dialog = Dialog();
 
@@ -163,6 +170,15 @@ public class FontDialogTests : IDisposable
 		Assert.Equal( "", dialog.FontName );
 		Assert.Equal( "", dialog.FontPath );
 		Assert.Null( dialog.FontNameID );
+
+		// Shown again with a regular font, the earlier bold and underline are gone.
+		dialog.SelectedFont = new Font( name, 14 );
+		Show( dialog, d =>
+		{
+			Assert.Equal( 0, Get<ComboBox>( d, 1 ).SelectedIndex );
+			Assert.False( Get<CheckBox>( d, 1 ).Checked );
+			d.Menu.MenuItems[1].PerformClick();
+		});
 	}
 
 	[Fact]

@@ -35,7 +35,7 @@ namespace SybeVo.Windows.Forms
 		/// Semicolon-separated patterns, each passed separately to DirectoryInfo.GetFiles for every
 		/// search folder.
 		/// </summary>
-		public string FontFileExt = "*.ttf;*.ttc;*.ac3";
+		public string FontFileExt = "*.ttf;*.ttc;*.otf";
 		public NameID FontNameID;
 		public string FontName = "";
 		/// <summary>
@@ -213,7 +213,7 @@ namespace SybeVo.Windows.Forms
 				}
 			}
 
-			// Preselects from the caller's SelectedFont; a null font just selects the first entry.
+			// Preselects from the caller's SelectedFont; a null font selects the first entry, regular.
 			SetFontList( SelectedFont );
 
 			Cursor.Current = Cursors.Default;
@@ -227,6 +227,9 @@ namespace SybeVo.Windows.Forms
 		/// </summary>
 		private void SetFontList( Font font )
 		{
+			FontStyleList.SelectedIndex = 0;
+			Strikethrough.Checked = false;
+			Underline.Checked = false;
 			//未指定
 			if(font == null)
 			{
