@@ -76,17 +76,15 @@ namespace SybeVo.GetFileInfo.FontDialog
 				ptrLibrary = ReadDLLResources._LoadLibrary(dllname);
 				// A zero handle means the library was not found; callers receive an empty array,
 				// never null, and test its Length.
-				if (ptrLibrary.Equals((IntPtr)0))
+				if (ptrLibrary.Equals(IntPtr.Zero))
 				{
-					retString = new string[0];
-					return retString;
+					return new string[0];
 				}
 			}
 			catch (Exception e)
 			{
 				e.ToString();
-				retString = new string[0];
-				return retString;
+				return new string[0];
 			}
 			// Reads string resources.
 			for (i = 0; i < id.Length; i++)
@@ -96,10 +94,10 @@ namespace SybeVo.GetFileInfo.FontDialog
 					// The count passed here is in characters and matches the StringBuilder
 					// capacity of 2048. A return value of zero means there is no string for this
 					// ID.
-					strLength = ReadDLLResources._LoadString(ptrLibrary, id[i], strBuffer, 2048);
+					strLength = ReadDLLResources._LoadString(ptrLibrary, id[i], strBuffer, stringBufferLength);
 					// An empty entry is added even when nothing is found, so result index i always
 					// matches id[i].
-					ret.Add((strLength.ToInt32() != 0) ? (string)strBuffer.ToString() : string.Empty);
+					ret.Add((strLength.ToInt32() != 0) ? strBuffer.ToString() : string.Empty);
 				}
 				catch (Exception e)
 				{
@@ -143,25 +141,23 @@ namespace SybeVo.GetFileInfo.FontDialog
 			try
 			{
 				ptrLibrary = ReadDLLResources._LoadLibrary(dllname);
-				if (ptrLibrary.Equals((IntPtr)0))
+				if (ptrLibrary.Equals(IntPtr.Zero))
 				{
-					retString = new string[0];
-					return retString;
+					return new string[0];
 				}
 			}
 			catch (Exception e)
 			{
 				e.ToString();
-				retString = new string[0];
-				return retString;
+				return new string[0];
 			}
 			// Reads string resources.
 			for (i = startid; i < endid + 1; i++)
 			{
 				try
 				{
-					strLength = ReadDLLResources._LoadString(ptrLibrary, i, strBuffer, 2048);
-					ret.Add((strLength.ToInt32() != 0) ? (string)strBuffer.ToString() : string.Empty);
+					strLength = ReadDLLResources._LoadString(ptrLibrary, i, strBuffer, stringBufferLength);
+					ret.Add((strLength.ToInt32() != 0) ? strBuffer.ToString() : string.Empty);
 				}
 				catch (Exception e)
 				{
@@ -199,7 +195,7 @@ namespace SybeVo.GetFileInfo.FontDialog
 			try
 			{
 				ptrLibrary = ReadDLLResources._LoadLibrary(dllname);
-				if (ptrLibrary.Equals((IntPtr)0))
+				if (ptrLibrary.Equals(IntPtr.Zero))
 				{
 					return new Hashtable();
 				}
@@ -212,7 +208,7 @@ namespace SybeVo.GetFileInfo.FontDialog
 			// Reads string resources.
 			for (int i = 0; i < 65535; i++)
 			{
-				strLength = ReadDLLResources._LoadString(ptrLibrary, i, strBuffer, 2048);
+				strLength = ReadDLLResources._LoadString(ptrLibrary, i, strBuffer, stringBufferLength);
 				if (strLength.ToInt32() != 0)
 				{
 					hashString.Add(i.ToString(), strBuffer.ToString());
@@ -276,8 +272,7 @@ namespace SybeVo.GetFileInfo.FontDialog
 			catch (Exception e)
 			{
 				e.ToString();
-				string[] retValue = new string[0];
-				return retValue;
+				return new string[0];
 			}
 			try
 			{
@@ -376,7 +371,7 @@ namespace SybeVo.GetFileInfo.FontDialog
 			/// LPTR is LMEM_FIXED combined with LMEM_ZEROINIT, giving fixed memory that starts
 			/// zeroed.
 			/// </summary>
-			const int LPTR = (0x0000 | 0x0040);
+			const int LPTR = LMEM_FIXED | LMEM_ZEROINIT;
 			public static IntPtr AllocHLocal(int cb)
 			{
 				return LocalAlloc(LPTR, cb);
