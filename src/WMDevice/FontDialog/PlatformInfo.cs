@@ -132,7 +132,7 @@ namespace SybeVo.WMDevice.FontDialog
 			}
 			// The whole 128-byte buffer is decoded as UTF-16 (64 characters), and null characters
 			// are then stripped, including the padding after the text.
-			return Encoding.Unicode.GetString(buffer, 0, length).ToString().Replace("\0", "");
+			return Encoding.Unicode.GetString(buffer, 0, length).Replace("\0", "");
 		}
 	}
 }
