@@ -291,15 +291,15 @@ namespace SybeVo.Windows.Forms
 
 		private void SetString_SP2005(PlatformInfo.Platform platform, PlatformInfo.OSEdition edition)
 		{
-			string[] id2003SEstr;
+			string[] id2005str;
 			string temp;
 			if (platform == PlatformInfo.Platform.Smartphone && edition == PlatformInfo.OSEdition.WM2005)
 			{
-				id2003SEstr = SybeVo.GetFileInfo.FontDialog.ReadDLLResources.LoadString("Browsres.dll", new int[] { 4100, 4117 });
-				if (id2003SEstr.Length > 1)
+				id2005str = SybeVo.GetFileInfo.FontDialog.ReadDLLResources.LoadString("Browsres.dll", new int[] { 4100, 4117 });
+				if (id2005str.Length > 1)
 				{
-					this.Cancel = id2003SEstr[0];
-					this.Select = id2003SEstr[1];
+					this.Cancel = id2005str[0];
+					this.Select = id2005str[1];
 				}
 				temp = SybeVo.GetFileInfo.FontDialog.ReadDLLResources.LoadString("Shellres.dll", 8453);
 				if (temp.Length > 0)
