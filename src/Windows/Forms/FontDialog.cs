@@ -274,25 +274,24 @@ namespace SybeVo.Windows.Forms
 				}
 			}
 			//スタイル
-			if(((int)font.Style & 1) == 1)
+			if((font.Style & FontStyle.Bold) == FontStyle.Bold)
 			{
 				FontStyleList.SelectedIndex = 1;
 			}
-			if(((int)font.Style & 2) == 2)
+			if((font.Style & FontStyle.Italic) == FontStyle.Italic)
 			{
 				FontStyleList.SelectedIndex = 2;
 			}
-			// Style bits follow FontStyle: Bold 1, Italic 2, Underline 4, Strikeout 8. This check
-			// runs last, so Bold plus Italic ends on index 3.
-			if(((int)font.Style & 1) == 1 && ((int)font.Style & 2) == 2)
+			// This check runs last, so Bold plus Italic ends on index 3.
+			if((font.Style & FontStyle.Bold) == FontStyle.Bold && (font.Style & FontStyle.Italic) == FontStyle.Italic)
 			{
 				FontStyleList.SelectedIndex = 3;
 			}
-			if(((int)font.Style & 8) == 8)
+			if((font.Style & FontStyle.Strikeout) == FontStyle.Strikeout)
 			{
 				Strikethrough.Checked = true;
 			}
-			if(((int)font.Style & 4) == 4)
+			if((font.Style & FontStyle.Underline) == FontStyle.Underline)
 			{
 				Underline.Checked = true;
 			}
