@@ -24,14 +24,14 @@ namespace SybeVo.Windows.Forms
 	}
 
 	/// <summary>
-	/// Font collection header: after the tag come the version words, then NumOfTables, which here
-	/// counts the fonts, and one start offset per font in OffsetTable.
+	/// Font collection header: after the tag come the version words, then NumFonts and one start
+	/// offset per font in OffsetTable.
 	/// </summary>
 	internal class TTCHeader
 	{
 		public ushort MajorVersion;
 		public ushort MinorVersion;
-		public long NumOfTables;
+		public long NumFonts;
 		public long[] OffsetTable;
 		public long Position;
 	}
@@ -114,7 +114,7 @@ namespace SybeVo.Windows.Forms
 	}
 	#endregion
 
-	#region NameID
+	#region OpenTypeFontReader
 	internal class OpenTypeFontReader
 	{
 		private FileStream File = null;
@@ -194,7 +194,7 @@ namespace SybeVo.Windows.Forms
 		}
 		/// <summary>
 		/// Font files store these fields big-endian, so raw bytes pass through the OpenTypeFont
-		/// swap helpers. For example, a two-font collection gives NumOfTables 2 and two offsets
+		/// swap helpers. For example, a two-font collection gives NumFonts 2 and two offsets
 		/// read right after.
 		/// </summary>
 		private TTCHeader GetTTCHeader( FileStream fs )
@@ -206,9 +206,9 @@ namespace SybeVo.Windows.Forms
 			h.Position = fs.Position;
 			h.MajorVersion = OpenTypeFont.SwapShort( br.ReadBytes( 2 ));
 			h.MinorVersion = OpenTypeFont.SwapShort( br.ReadBytes( 2 ));
-			h.NumOfTables = OpenTypeFont.SwapInt( br.ReadBytes( 4 ));
-			h.OffsetTable = new long[h.NumOfTables];
-			for(int i=0; i<h.NumOfTables; i++)
+			h.NumFonts = OpenTypeFont.SwapInt( br.ReadBytes( 4 ));
+			h.OffsetTable = new long[h.NumFonts];
+			for(int i=0; i<h.NumFonts; i++)
 			{
 				h.OffsetTable[i] = OpenTypeFont.SwapInt( br.ReadBytes( 4 ));
 			}
